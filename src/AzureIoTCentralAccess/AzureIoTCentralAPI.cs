@@ -26,11 +26,15 @@ namespace AzureIoTCentralRestAPI
         {
             if (IoTCentralAppName != name) { IoTCentralAppName = name; }
         }
+        public void SetBaseUrl(string url)
+        {
+            if (BaseUrl != url) { BaseUrl = url; }
+        }
 
 
         public async Task<bool> PutUpdatePropertiesAsync(string deviceId, HttpContent jsonContent, CancellationToken cancellationToken)
         {
-            var url = $"https://{IoTCentralAppName}.azureiotcentral.com/api/preview/devices/{deviceId}/properties";
+            var url = $"{string.Format(BaseUrl, IoTCentralAppName)}/api/preview/devices/{deviceId}/properties";
             var ret = await MethodAsync(url, Method.PUT, jsonContent, cancellationToken);
             Console.WriteLine("PutUpdatePropertiesAsync()");
             Console.WriteLine(ret);
@@ -67,6 +71,7 @@ namespace AzureIoTCentralRestAPI
 
         private string AccessToken = "";
         private string IoTCentralAppName = "";
+        private string BaseUrl = "https://{0}.azureiotcentral.com";
 
         public enum Method {
             GET,

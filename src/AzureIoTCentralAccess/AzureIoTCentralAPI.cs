@@ -41,14 +41,14 @@ namespace AzureIoTCentralRestAPI
             return true;
         }
 
-        private async Task<string> MethodAsync(string relativeUrl, Method method, HttpContent content, CancellationToken cancellationToken)
+        private async Task<string> MethodAsync(string requestUrl, Method method, HttpContent content, CancellationToken cancellationToken)
         {
             using (var client = new HttpClient())
             {
                 client.DefaultRequestHeaders.Authorization =
                     new AuthenticationHeaderValue("SharedAccessSignature", AccessToken);
                 client.DefaultRequestHeaders.Add("Accept", "application/json");
-                var url = new Uri(relativeUrl);
+                var url = new Uri(requestUrl);
 
                 using (var response = method switch
                 {
